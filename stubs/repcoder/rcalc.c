@@ -721,7 +721,7 @@ static int run(int h, int n, char **values)
     int i;
     if (!c) { set_error(format("calc handle %d is not valid", h)); return 0; }
     if (c->state < 2) err = format("the calc procedure is not compiled");
-    else if (n > c->nin) err = format("%d input values given, the calc procedure has %d inputs", n, c->nin);
+    else if (n > c->nin) err = format("%d input values given for %d inputs", n, c->nin);
     for (i = 0; i < c->nin; i++) clear(&c->in[i]);
     for (i = 0; i < c->nout; i++) clear(&c->out[i]);
     for (i = 0; !err && i < c->nin; i++) {
