@@ -4,7 +4,6 @@
 #include <math.h>
 #include <pthread.h>
 #include <setjmp.h>
-#include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -348,11 +347,7 @@ static void fail(Parser *ps, const char *fmt, ...)
 {
     va_list ap;
     va_start(ap, fmt);
-    int n = vsnprintf(NULL, 0, fmt, ap);
-    va_end(ap);
-    char *msg = malloc(n + 1);
-    va_start(ap, fmt);
-    vsnprintf(msg, n + 1, fmt, ap);
+    char *msg = vformat(fmt, ap);
     va_end(ap);
     ps->err = format("line %d: %s", ps->line, msg);
     free(msg);

@@ -6,15 +6,22 @@
 #include <string.h>
 #include "repcoder.h"
 
+char *vformat(const char *fmt, va_list ap)
+{
+    va_list again;
+    va_copy(again, ap);
+    int n = vsnprintf(NULL, 0, fmt, again);
+    va_end(again);
+    char *s = malloc(n + 1);
+    vsnprintf(s, n + 1, fmt, ap);
+    return s;
+}
+
 char *format(const char *fmt, ...)
 {
     va_list ap;
     va_start(ap, fmt);
-    int n = vsnprintf(NULL, 0, fmt, ap);
-    va_end(ap);
-    char *s = malloc(n + 1);
-    va_start(ap, fmt);
-    vsnprintf(s, n + 1, fmt, ap);
+    char *s = vformat(fmt, ap);
     va_end(ap);
     return s;
 }
