@@ -665,8 +665,12 @@ static int compile_text(int h, Calc *c, const char *source)
 static int apply(int op, Value *a, Value *b)
 {
     Value r = { a->null || b->null, result_kind(op, a->kind, b->kind), -1 };
-    if (r.null) ;
-    else if (op == OP_CAT) {
+    if (r.null) {
+        free(a->s);
+        *a = r;
+        return 1;
+    }
+    if (op == OP_CAT) {
         char *x = value_text(a), *y = value_text(b);
         r.s = format("%s%s", x, y);
         free(x);

@@ -55,7 +55,8 @@ static char *packed_text(const wchar16 *parameters)
 static int window(int modal, const wchar16 *form, int design, const char *record, char *params)
 {
     char *path = file_name(form), *desc = description(path);
-    if (desc) {
+    int shown = desc != NULL;
+    if (shown) {
         printf("report window \"%s\" (%s): %s, %s mode%s, params %s, user %s, role %s\n", desc, path,
                modal ? "modal" : "not modal", design ? "design" : "run", record, params,
                session.user && *session.user ? session.user : "none",
@@ -66,7 +67,7 @@ static int window(int modal, const wchar16 *form, int design, const char *record
     free(path);
     free(desc);
     free(params);
-    return desc != NULL;
+    return shown;
 }
 
 static int open_window(int modal, const wchar16 *form, int record, int design, char *params)
