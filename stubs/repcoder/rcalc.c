@@ -945,12 +945,7 @@ static int64_t f_numeric(Field *f)
 
 static int f_int(Field *f)
 {
-    if (!f || f->null || type_kind(f->type) != K_NUM) return 0;
-    double r = f->type == T_DOUBLE ? round_half(f->d) : (double)f->i;
-    if (f->type == T_NUMERIC) {   /* rounded half away from zero in whole numbers */
-        int64_t p = (int64_t)pow10i(f->scale), q = f->i / p, m = f->i % p;
-        r = (double)(q + (2 * (m < 0 ? -m : m) >= p ? (f->i < 0 ? -1 : 1) : 0));
-    }
+    double r = f ? round_half(field_double(f)) : 0;
     return r >= -2147483648.0 && r <= 2147483647.0 ? (int)r : 0;
 }
 
