@@ -125,6 +125,9 @@ public class RcalcTests
         Assert.True(rc.Execute(new[] { "-1.005", "-2.5" }));
         Assert.Equal("-1.005 -2.5 -1 -1.01 -3", Listing(rc));
         Assert.Equal(-3, rc.InputInt(2));
+        rc = Compiled("INPUT A NUMERIC(18,2); INPUT B DOUBLE PRECISION; OUTPUT THIRD NUMERIC(18,6) = B / 3;");
+        Assert.True(rc.Execute(new[] { "12345678901234.56", "4000000000" }));
+        Assert.Equal("12345678901234.56 4000000000 1333333333.333333", Listing(rc));
     }
 
     [Fact]

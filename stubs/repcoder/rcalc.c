@@ -165,15 +165,15 @@ static double pow10i(int n)
     return p;
 }
 
-/* The value taken to 15 significant digits, so that a product such as 1.005 * 100 counts as the
- * 100.5 it stands for. */
+/* The value taken to 15 significant digits where it differs from them only by binary noise, so that
+ * a product such as 1.005 * 100 counts as the 100.5 it stands for. */
 static double decimal15(double x)
 {
     if (!isfinite(x)) return x;
     char *t = format("%.15g", x);
-    x = strtod(t, NULL);
+    double y = strtod(t, NULL);
     free(t);
-    return x;
+    return fabs(y - x) <= fabs(x) * 1e-15 ? y : x;
 }
 
 /* Rounds half away from zero. */
