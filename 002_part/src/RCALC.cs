@@ -130,19 +130,19 @@ class RCALC
 
         char[] ch;
         int Length;
-        int uu, vv, ww;
+        int i, res, nCRLF;
 
         if(Handle <= 0) return Retval;
 
         // The native text calls take the line-ending choice as an int flag: 1 when bCRLF is true,
         // otherwise 0.
-        ww = bCRLF == true?((int)1):((int)0);
+        nCRLF = bCRLF == true?1:0;
 
         Length = 0;
         if(Repcoder.is64())
-            Length =repcoder64.rcalc_get_compiled_text_len(Handle, ww);
+            Length =repcoder64.rcalc_get_compiled_text_len(Handle, nCRLF);
         else
-            Length =repcoder32.rcalc_get_compiled_text_len(Handle, ww);
+            Length =repcoder32.rcalc_get_compiled_text_len(Handle, nCRLF);
 
         // A zero or negative length means there is no text, so no buffer is allocated and an empty
         // string is returned.
@@ -151,21 +151,21 @@ class RCALC
         // One extra char is allocated for the terminator the native copy writes; the same Length +
         // 1 is passed as the buffer size, e.g. a 5-char text gets a 6-char buffer.
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_compiled_text(Handle, ww, ch, Length + 1);
+            res =repcoder64.rcalc_copy_compiled_text(Handle, nCRLF, ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_compiled_text(Handle, ww, ch, Length + 1);
+            res =repcoder32.rcalc_copy_compiled_text(Handle, nCRLF, ch, Length + 1);
 
         // A zero result from the copy means nothing was copied; the empty string is returned
         // instead of the raw buffer.
-        if(vv != 0) {
+        if(res != 0) {
 
             // The native copy fills a buffer of Length + 1 chars; every NUL, including the
             // terminator and any embedded ones, becomes a space so the string can be built from
             // the whole array and then trimmed. Leading or trailing spaces in the native text are
             // lost by this trim.
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
 
             return Retval.Trim();
@@ -211,7 +211,7 @@ class RCALC
 
         char[] ch;
         int Length;
-        int uu, vv;
+        int i, res;
 
         if(Handle <= 0 || number <= 0) return Retval;
 
@@ -224,15 +224,15 @@ class RCALC
         if(Length <= 0) return Retval;
 
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_input_type_name(Handle, number, ch, Length + 1);
+            res =repcoder64.rcalc_copy_input_type_name(Handle, number, ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_input_type_name(Handle, number, ch, Length + 1);
+            res =repcoder32.rcalc_copy_input_type_name(Handle, number, ch, Length + 1);
 
-        if(vv != 0) {
+        if(res != 0) {
 
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
 
             return Retval.Trim();
@@ -246,7 +246,7 @@ class RCALC
 
         char[] ch;
         int Length;
-        int uu, vv;
+        int i, res;
 
         if(Handle <= 0 || number <= 0) return Retval;
 
@@ -259,15 +259,15 @@ class RCALC
         if(Length <= 0) return Retval;
 
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_input_name(Handle, number, ch, Length + 1);
+            res =repcoder64.rcalc_copy_input_name(Handle, number, ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_input_name(Handle, number, ch, Length + 1);
+            res =repcoder32.rcalc_copy_input_name(Handle, number, ch, Length + 1);
 
-        if(vv != 0) {
+        if(res != 0) {
 
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
 
             return Retval.Trim();
@@ -298,7 +298,7 @@ class RCALC
 
         char[] ch;
         int Length;
-        int uu, vv;
+        int i, res;
 
         if(Handle <= 0 || number <= 0) return Retval;
 
@@ -311,15 +311,15 @@ class RCALC
         if(Length <= 0) return Retval;
 
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_input_string(Handle, number, ch, Length + 1);
+            res =repcoder64.rcalc_copy_input_string(Handle, number, ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_input_string(Handle, number, ch, Length + 1);
+            res =repcoder32.rcalc_copy_input_string(Handle, number, ch, Length + 1);
 
-        if(vv != 0) {
+        if(res != 0) {
 
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
 
             return Retval.Trim();
@@ -421,7 +421,7 @@ class RCALC
 
         char[] ch;
         int Length;
-        int uu, vv;
+        int i, res;
 
         if(Handle <= 0 || number <= 0) return Retval;
 
@@ -434,15 +434,15 @@ class RCALC
         if(Length <= 0) return Retval;
 
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_output_type_name(Handle, number, ch, Length + 1);
+            res =repcoder64.rcalc_copy_output_type_name(Handle, number, ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_output_type_name(Handle, number, ch, Length + 1);
+            res =repcoder32.rcalc_copy_output_type_name(Handle, number, ch, Length + 1);
 
-        if(vv != 0) {
+        if(res != 0) {
 
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
 
             return Retval.Trim();
@@ -456,7 +456,7 @@ class RCALC
 
         char[] ch;
         int Length;
-        int uu, vv;
+        int i, res;
 
         if(Handle <= 0 || number <= 0) return Retval;
 
@@ -469,15 +469,15 @@ class RCALC
         if(Length <= 0) return Retval;
 
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_output_name(Handle, number, ch, Length + 1);
+            res =repcoder64.rcalc_copy_output_name(Handle, number, ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_output_name(Handle, number, ch, Length + 1);
+            res =repcoder32.rcalc_copy_output_name(Handle, number, ch, Length + 1);
 
-        if(vv != 0) {
+        if(res != 0) {
 
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
 
             return Retval.Trim();
@@ -507,7 +507,7 @@ class RCALC
 
         char[] ch;
         int Length;
-        int uu, vv;
+        int i, res;
 
         if(Handle <= 0 || number <= 0) return Retval;
 
@@ -520,15 +520,15 @@ class RCALC
         if(Length <= 0) return Retval;
 
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_output_string(Handle, number, ch, Length + 1);
+            res =repcoder64.rcalc_copy_output_string(Handle, number, ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_output_string(Handle, number, ch, Length + 1);
+            res =repcoder32.rcalc_copy_output_string(Handle, number, ch, Length + 1);
 
-        if(vv != 0) {
+        if(res != 0) {
 
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
 
             return Retval.Trim();
@@ -645,7 +645,7 @@ class RCALC
     static public string ErrorString()
     {
         int Length = 0;
-        int uu, vv;
+        int i, res;
 
         string Retval = "";
 
@@ -659,14 +659,14 @@ class RCALC
         if(Length <= 0) return Retval;
 
         ch = new char[Length + 1];
-        vv = 0;
+        res = 0;
         if(Repcoder.is64())
-            vv =repcoder64.rcalc_copy_error_text(ch, Length + 1);
+            res =repcoder64.rcalc_copy_error_text(ch, Length + 1);
         else
-            vv =repcoder32.rcalc_copy_error_text(ch, Length + 1);
+            res =repcoder32.rcalc_copy_error_text(ch, Length + 1);
 
-        if(vv != 0) {
-            for(uu=0;uu<Length+1;uu++) if(ch[uu] == '\0') ch[uu] = ' ';
+        if(res != 0) {
+            for(i=0;i<Length+1;i++) if(ch[i] == '\0') ch[i] = ' ';
             Retval = new string(ch);
             return Retval.Trim();
         }
