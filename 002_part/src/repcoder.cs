@@ -616,7 +616,7 @@ class Repcoder
             // loses any leading or trailing spaces the description itself had.
             for( int i = 0; i < len+1; i++ )
                 if( buf[i] == 0 )
-                    buf[i] = (char)' ';
+                    buf[i] = ' ';
             ret = new string(buf);
             return ret.Trim();
         }
@@ -795,10 +795,10 @@ class Repcoder
         // The whole 2048-character buffer is scanned because the error text length is not known.
         // Zeros become spaces and Trim removes the padding. Text longer than the buffer cannot be
         // returned in full.
-        for( int i = 0; i < 2048; i++ )
+        for( int i = 0; i < len; i++ )
         {
             if( buf[i] == 0 )
-                buf[i] = (char)' ';
+                buf[i] = ' ';
         }
         ret = new string(buf);
         return ret.Trim();
@@ -828,11 +828,11 @@ class Repcoder
         // As in create_result, an empty string means success and any other text is the engine's
         // error message.
         if( r == 1 ) return ret;
-        // The loop bound must match the buffer size of 2048 allocated above.
-        for( int i = 0; i < 2048; i++ )
+        // The loop bound is len, the buffer size of 2048 allocated above.
+        for( int i = 0; i < len; i++ )
         {
             if( buf[i] == 0 )
-                buf[i] = (char)' ';
+                buf[i] = ' ';
         }
         ret = new string(buf);
         return ret.Trim();
