@@ -14,7 +14,7 @@ class App
     {
         if (RCALC.LastError())
         {
-            RCALC.ShowError( (System.IntPtr)0);
+            RCALC.ShowError(IntPtr.Zero);
             Console.WriteLine(RCALC.ErrorString() + "\n");
         }
     }
@@ -111,7 +111,7 @@ class App
       bRes = rc.CompileFile(szPath, 0);
       if (!bRes)
       {
-        RCALC.ShowError( (System.IntPtr)0);
+        RCALC.ShowError(IntPtr.Zero);
         if (RCALC.LastError()) Console.WriteLine(RCALC.ErrorString() + "\n");
         // Every return after a successful init goes through Repcoder.exit().
         Repcoder.exit();

@@ -12,7 +12,7 @@ class App {
     /// </summary>
     public static void ShowLastError() {
         if(RCALC.LastError()) {
-            RCALC.ShowError((IntPtr)0);
+            RCALC.ShowError(IntPtr.Zero);
             Console.WriteLine(RCALC.ErrorString() + "\n");
         }
     }
@@ -54,7 +54,7 @@ class App {
             if(!r) {
                 // The error dialog is shown before LastError is checked, so it appears even if no
                 // error text is reported.
-                RCALC.ShowError((IntPtr)0);
+                RCALC.ShowError(IntPtr.Zero);
 
                 if(RCALC.LastError())
                     Console.WriteLine(RCALC.ErrorString() + "\n");
